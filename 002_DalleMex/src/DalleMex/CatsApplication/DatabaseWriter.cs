@@ -1,0 +1,100 @@
+using System;
+using System.Collections;
+using DalleMex.Libraries.Logging;
+using UnityEngine;
+
+namespace DalleMex.CatsApplication
+{
+    public class DatabaseWriter : Writer
+    {
+        private readonly ICoroutineStarter _coroutineStarter;
+        private readonly string _apiUrl;
+        private readonly string _platform;
+        private readonly Common.Session _session;
+
+        public DatabaseWriter(ICoroutineStarter coroutineStarter, string platform, Common.Session session, LogLevel logLevel, string apiUrl) : base(logLevel)
+        {
+            _platform = platform;
+            _coroutineStarter = coroutineStarter;
+            _apiUrl = apiUrl;
+            _session = session;
+            Application.logMessageReceived += LogMessagesHandler;
+            Log.Logger.AddWriter(this);
+        }
+
+        private void LogMessagesHandler(string condition, string stackTrace, LogType type)
+        {
+            if ((LogLevel & LogLevel.Error) != LogLevel.Error)
+                return;
+            if (type == LogType.Error || type == LogType.Exception)
+                _coroutineStarter.StartCoroutine(Send(condition, Libraries.Logging.LogLevel.Error, stackTrace));
+        }
+
+        private IEnumerator Send(string message, LogLevel logLevel, string stackTrace = null)
+        {
+            var jsonData = JsonUtility.ToJson(new LogData
+            {
+                level = logLevel.ToString(),
+                message = message,
+                pid = _session.playerId.ToString(),
+                platform = _platform,
+                version = Application.version,
+                client_time = DateTime.UtcNow.Ticks.ToString(),
+                trace_stack = new[] { stackTrace }
+            });
+
+            var rawData = System.Text.Encoding.ASCII.GetBytes(jsonData.ToCharArray());
+            var request = new WWW(_apiUrl, rawData);
+
+            yield return request;
+
+            if (!string.IsNullOrEmpty(request.error))
+                yield break;
+        }
+
+        public override void Debug<S>(S message)
+        {
+            var flagType = LogLevel.Debug;
+            var flagContains = (flagType & LogLevel) != 0;
+            if (flagContains)
+                _coroutineStarter.StartCoroutine(Send(message.ToString(), flagType));
+        }
+
+        public override void Warning<S>(S message)
+        {
+            var flagType = LogLevel.Warning;
+            var flagContains = (flagType & LogLevel) != 0;
+            if (flagContains)
+                _coroutineStarter.StartCoroutine(Send(message.ToString(), flagType));
+        }
+
+        public override void Error<S>(S message)
+        {
+            if ((LogLevel & LogLevel.Error) == LogLevel.Error)
+                return;
+            {
+                var flagType = LogLevel.Error;
+                var flagContains = (flagType & LogLevel) != 0;
+                if (flagContains)
+                    _coroutineStarter.StartCoroutine(Send(message.ToString(), flagType));
+            }
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            Application.logMessageReceived -= LogMessagesHandler;
+        }
+    }
+
+    [Serializable]
+    public class LogData
+    {
+        public string level;
+        public string message;
+        public string pid;
+        public string platform;
+        public string version;
+        public string client_time;
+        public string[] trace_stack;
+    }
+}

@@ -1,0 +1,17 @@
+using System;
+using Newtonsoft.Json;
+using DalleMex.Libraries.Serialization.Converters;
+
+namespace DalleMex.CatsApplication
+{
+	/// <summary>
+	/// Payload sent with the "video_ad" event type.
+	/// </summary>
+	[Serializable]
+	public class VideoAdTrackData : TrackData
+	{
+		public const string EventType = "video_ad";
+		public string Action;
+		public string Placement;
+	}
+}

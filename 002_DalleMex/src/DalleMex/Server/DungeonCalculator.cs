@@ -1,0 +1,63 @@
+using System.Collections.Generic;
+using DalleMex.FightCore;
+using DalleMex.Game;
+using DalleMex.Presentation;
+using UnityEngine;
+
+namespace DalleMex.Server
+{
+    public class DungeonCalculator : IServerFightCalculator
+    {
+        private ServerInput _input;
+        private IGameContext _gameContext;
+        private ServerLogger _logger;
+        private string _result;
+
+        public DungeonCalculator(ServerInput input)
+        {
+            _input = input;
+        }
+
+        public void SetGameContext(IGameContext gameContext)
+        {
+            _gameContext = gameContext;
+        }
+
+        public void SetLogger(ServerLogger logger)
+        {
+            _logger = logger;
+        }
+
+        public void Update()
+        {
+        }
+
+        public bool IsFinished { get; }
+
+        public void Calculate()
+        {
+            FightTeam playerFightTeam = FightUtils.GetFightTeamFromSessionDatas(_input.LeftHeroes);
+            int stageId = int.Parse(_input.StageId);
+
+            var result = CalculateStage(stageId, playerFightTeam);
+            _result = result.ToString();
+        }
+
+        private bool CalculateStage(int stageId, FightTeam playerFightTeam)
+        {
+            DungeonDefData stage = _gameContext.DefinitionsModel.DungeonDefModel.GetDefinition(stageId, false, true);
+            FightTeam enemyFightTeam = FightUtils.GetTowerEnemies(stageId);
+            List<List<IHeroDataReadOnly>> enemies;
+            List<List<IHeroDataReadOnly>> allies;
+            List<FightData> results = FightUtils.CalculateStage("Calculated Dungeon " + stageId, stage.fights_offsets_id, playerFightTeam, enemyFightTeam,  out bool playerWin, out enemies, out allies);
+
+            return playerWin;
+        }
+
+        
+        public string GetResult()
+        {
+            return _result;
+        }
+    }
+}
