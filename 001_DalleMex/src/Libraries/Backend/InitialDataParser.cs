@@ -26,9 +26,8 @@ namespace DalleMex.Libraries.Backend
 
         public InitialDataConverter() { }
 
-        public InitialDataConverter(string typeMappingPropertyName)
+        public InitialDataConverter(string typeMappingPropertyName) : base(typeMappingPropertyName)
         {
-            _typeMappingPropertyName = typeMappingPropertyName;
         }
 
         /// <summary>
@@ -39,7 +38,7 @@ namespace DalleMex.Libraries.Backend
             _map = map;
         }
 
-        protected override Dictionary<object, Type> GetSubTypeCustomMapping(Type type)
+        protected override Dictionary<object, Type> GetSubTypeMapping(Type type)
         {
             return _map;
         }

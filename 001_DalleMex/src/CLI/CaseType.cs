@@ -1,0 +1,8 @@
+namespace DalleMex.CLI
+{
+    public enum CaseType
+    {
+        Camel,
+        Pascal
+    }
+}

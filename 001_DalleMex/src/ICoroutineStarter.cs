@@ -1,0 +1,6 @@
+using System.Collections;
+
+public interface ICoroutineStarter
+{
+    UnityEngine.Coroutine StartCoroutine(IEnumerator routine);
+}
