@@ -28,6 +28,11 @@ namespace UnityEngine
             Task.Run(() => Send(postData, headers));
         }
 
+        public static string EscapeURL(string s)
+        {
+            return Uri.EscapeDataString(s);
+        }
+
         public string url { get; private set; }
 
         public string text { get; private set; }
