@@ -114,7 +114,7 @@ namespace DalleMex.Tests
             public CommonApplication App;
             public int Ticks;
             public bool Disposed;
-            protected override void Init() { App = Application; }
+            protected override void Init() { App = CommonApplication; }
             public void TickUpdate() { Ticks++; }
             public override void Dispose() { Disposed = true; }
         }

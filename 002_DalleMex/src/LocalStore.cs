@@ -4,7 +4,6 @@ using System.Threading;
 using DalleMex.Common;
 using DalleMex.Libraries.Backend;
 using UnityEngine;
-using UnityEngine.Assertions;
 
 public class DummyLocalStore : ILocalStore
 {

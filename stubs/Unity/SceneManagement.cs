@@ -130,6 +130,7 @@ namespace UnityEngine.SceneManagement
                     }
                 }
                 Scene scene = CreateScene(sceneName);
+                Debug.Log("Scene loaded: " + sceneName);
                 if (mode == LoadSceneMode.Single)
                 {
                     SetActiveScene(scene);
@@ -156,6 +157,7 @@ namespace UnityEngine.SceneManagement
             }
             data.Loaded = false;
             _scenes.Remove(data);
+            Debug.Log("Scene unloaded: " + data.Name);
             if (ActiveSceneData == data)
             {
                 ActiveSceneData = _scenes.Count > 0 ? _scenes[0] : null;

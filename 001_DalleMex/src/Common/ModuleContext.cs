@@ -13,11 +13,11 @@ namespace DalleMex.Common
 
         public EventAggregator EventAggregator { get; private set; }
 
-        protected CommonApplication Application { get; private set; }
+        protected CommonApplication CommonApplication { get; private set; }
 
         public void Inject(CommonApplication application)
         {
-            Application = application;
+            CommonApplication = application;
             Init();
         }
 

@@ -148,7 +148,7 @@ namespace DalleMex.CatsApplication
             if (!string.IsNullOrEmpty(requestUrl))
             {
                 RequestData requestData = new RequestData(requestUrl);
-                requestData.RequestType = RequestType.Post;
+                requestData.RequestType = RequestType.POST;
                 requestData.AddFormData("LOG", JsonUtility.ToJson(data));
                 _backend.SendPostRequest(requestData, OnRequestResponseHandler);
             }

@@ -1,5 +1,4 @@
 using DalleMex.Common;
-using DalleMex.Models;
 using UnityEngine;
 
 namespace DalleMex.CatsApplication

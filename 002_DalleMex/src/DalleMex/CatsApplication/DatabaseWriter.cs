@@ -24,10 +24,10 @@ namespace DalleMex.CatsApplication
 
         private void LogMessagesHandler(string condition, string stackTrace, LogType type)
         {
-            if ((LogLevel & LogLevel.Error) != LogLevel.Error)
+            if ((LogLevel & LogLevel.ERROR) != LogLevel.ERROR)
                 return;
             if (type == LogType.Error || type == LogType.Exception)
-                _coroutineStarter.StartCoroutine(Send(condition, Libraries.Logging.LogLevel.Error, stackTrace));
+                _coroutineStarter.StartCoroutine(Send(condition, Libraries.Logging.LogLevel.ERROR, stackTrace));
         }
 
         private IEnumerator Send(string message, LogLevel logLevel, string stackTrace = null)
@@ -54,7 +54,7 @@ namespace DalleMex.CatsApplication
 
         public override void Debug<S>(S message)
         {
-            var flagType = LogLevel.Debug;
+            var flagType = LogLevel.DEBUG;
             var flagContains = (flagType & LogLevel) != 0;
             if (flagContains)
                 _coroutineStarter.StartCoroutine(Send(message.ToString(), flagType));
@@ -62,7 +62,7 @@ namespace DalleMex.CatsApplication
 
         public override void Warning<S>(S message)
         {
-            var flagType = LogLevel.Warning;
+            var flagType = LogLevel.WARNING;
             var flagContains = (flagType & LogLevel) != 0;
             if (flagContains)
                 _coroutineStarter.StartCoroutine(Send(message.ToString(), flagType));
@@ -70,10 +70,10 @@ namespace DalleMex.CatsApplication
 
         public override void Error<S>(S message)
         {
-            if ((LogLevel & LogLevel.Error) == LogLevel.Error)
+            if ((LogLevel & LogLevel.ERROR) == LogLevel.ERROR)
                 return;
             {
-                var flagType = LogLevel.Error;
+                var flagType = LogLevel.ERROR;
                 var flagContains = (flagType & LogLevel) != 0;
                 if (flagContains)
                     _coroutineStarter.StartCoroutine(Send(message.ToString(), flagType));

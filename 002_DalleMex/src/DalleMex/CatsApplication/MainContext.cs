@@ -5,7 +5,6 @@ using DalleMex.Libraries.Backend;
 using DalleMex.Libraries.Logging;
 using DalleMex.Libraries.Logging.Writers;
 using UnityEngine;
-using UnityEngine.Assertions;
 
 namespace DalleMex.CatsApplication
 {
@@ -50,7 +49,7 @@ namespace DalleMex.CatsApplication
                 Log.Logger.RemoveWriter(Log.Logger.DefaultUnityWriter);
 
             this.ModelsContainer = new ModelsContainer();
-            IJsonParser jsonParser = new JsonParser();
+            IJsonParser jsonParser = new DotNetJsonParser();
             IJsonParser jsonPolymorphParser = new JsonParserPolymorph();
             if (GameSettings.Game)
             {

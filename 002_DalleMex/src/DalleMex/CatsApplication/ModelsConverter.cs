@@ -18,9 +18,8 @@ namespace DalleMex.CatsApplication
 			
 		}
 
-		public ModelsConverter(string typeMappingPropertyName)
+		public ModelsConverter(string typeMappingPropertyName) : base(typeMappingPropertyName)
 		{
-			_typeMappingPropertyName = typeMappingPropertyName;
 		}
 
 		/// <summary>
@@ -31,7 +30,7 @@ namespace DalleMex.CatsApplication
 			_map = map;
 		}
 		
-		protected override Dictionary<object, Type> GetSubTypeCustomMapping(Type type)
+		protected override Dictionary<object, Type> GetSubTypeMapping(Type type)
 		{
 			return _map;
 		}

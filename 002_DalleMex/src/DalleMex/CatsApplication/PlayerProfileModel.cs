@@ -1,9 +1,5 @@
 using DalleMex.CatsApplication;
 using DalleMex.Common;
-using DalleMex.Libraries.Audio;
-using DalleMex.Libraries.Network;
-using DalleMex.Libraries.Storage;
-using DalleMex.Libraries.Serialization;
 using UnityEngine;
 
 namespace DalleMex.CatsApplication

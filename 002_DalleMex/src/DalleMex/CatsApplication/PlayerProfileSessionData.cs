@@ -1,6 +1,5 @@
 using System.Runtime.Serialization;
 using DalleMex.Libraries.Backend;
-using DalleMex.Libraries.Serialization.Converters;
 
 namespace DalleMex.CatsApplication
 {

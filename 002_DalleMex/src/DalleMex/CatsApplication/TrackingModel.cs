@@ -2,7 +2,6 @@ using System;
 using DalleMex.Common;
 using DalleMex.Libraries.Backend;
 using UnityEngine;
-using UnityEngine.Serialization;
 
 namespace DalleMex.CatsApplication
 {

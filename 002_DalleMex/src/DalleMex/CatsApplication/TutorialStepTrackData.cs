@@ -1,6 +1,5 @@
 using System;
 using Newtonsoft.Json;
-using DalleMex.Libraries.Serialization.Converters;
 
 namespace DalleMex.CatsApplication
 {
