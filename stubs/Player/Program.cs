@@ -32,7 +32,11 @@ namespace DalleMex.Player
             SceneManager.CreateScene(settings.Server ? "ServerScene" : "SplashScene");
             new GameObject("ApplicationContextComponent").AddComponent<ApplicationContextComponent>();
             new GameObject("AppsFlyerTrackerCallbacks").AddComponent<AppsFlyerTrackerCallbacks>();
-            if (!settings.Server)
+            if (settings.Server)
+            {
+                new GameObject("Server").AddComponent<Server.ServerBehaviour>();
+            }
+            else
             {
                 var splash = new GameObject("Splash").AddComponent<SplashBehaviour>();
                 splash.splashCanvasGroup = new GameObject("Logo").AddComponent<CanvasGroup>();

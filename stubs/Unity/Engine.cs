@@ -31,11 +31,26 @@ namespace UnityEngine
             copy.transform.SetParent(parent);
             foreach (Component component in source.Components)
             {
-                if (component is Transform)
+                if (!(component is Transform))
                 {
-                    continue;
+                    copy.AddComponent(component.GetType());
                 }
-                Component clone = copy.AddComponent(component.GetType(), component);
+            }
+            for (int i = 1; i < source.Components.Count; i++)
+            {
+                for (Type t = source.Components[i].GetType(); t != typeof(Component); t = t.BaseType)
+                {
+                    foreach (FieldInfo field in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    {
+                        object value = field.GetValue(source.Components[i]);
+                        // A reference to a component of the original points at the copy's own.
+                        if (value is Component referenced && referenced.gameObject == source)
+                        {
+                            value = copy.Components[source.Components.IndexOf(referenced)];
+                        }
+                        field.SetValue(copy.Components[i], value);
+                    }
+                }
             }
             return copy as T ?? copy.GetComponent(original.GetType()) as T;
         }
@@ -184,22 +199,12 @@ namespace UnityEngine
 
         public T AddComponent<T>() where T : Component
         {
-            return (T)AddComponent(typeof(T), null);
+            return (T)AddComponent(typeof(T));
         }
 
-        internal Component AddComponent(Type type, Component fieldsSource)
+        internal Component AddComponent(Type type)
         {
             var component = (Component)Activator.CreateInstance(type, true);
-            if (fieldsSource != null)
-            {
-                for (Type t = type; t != typeof(Component); t = t.BaseType)
-                {
-                    foreach (FieldInfo field in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                    {
-                        field.SetValue(component, field.GetValue(fieldsSource));
-                    }
-                }
-            }
             component.gameObject = this;
             component.name = name;
             Components.Add(component);
@@ -477,5 +482,16 @@ namespace UnityEngine
                 frameWatch.Restart();
             }
         }
+    }
+}
+
+namespace TMPro
+{
+    /// <summary>
+    /// Stand-in for TextMeshPro's UI text: keeps its text.
+    /// </summary>
+    public class TextMeshProUGUI : UnityEngine.MonoBehaviour
+    {
+        public string text { get; set; }
     }
 }

@@ -4,13 +4,15 @@ using System.Collections.Generic;
 namespace DalleMex.Common
 {
     /// <summary>
-    /// Holds the models that are initialised, ticked and disposed with their context.
+    /// Holds the models that are initialised, ticked and disposed with their context; models tick
+    /// once they are initialised.
     /// </summary>
     public class ModelsContainer
     {
         private readonly List<ITickable> _tickables = new List<ITickable>();
         private readonly List<IInitializable> _initializables = new List<IInitializable>();
         private readonly List<IDisposable> _disposables = new List<IDisposable>();
+        private bool _initialized;
 
         public void AddTickable(ITickable tickable)
         {
@@ -34,6 +36,7 @@ namespace DalleMex.Common
 
         public void Init()
         {
+            _initialized = true;
             foreach (IInitializable initializable in _initializables.ToArray())
             {
                 initializable.Init();
@@ -45,6 +48,10 @@ namespace DalleMex.Common
         /// </summary>
         public void Tick()
         {
+            if (!_initialized)
+            {
+                return;
+            }
             foreach (ITickable tickable in _tickables.ToArray())
             {
                 tickable.Tick();

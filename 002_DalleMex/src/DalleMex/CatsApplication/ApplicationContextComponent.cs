@@ -29,6 +29,7 @@ namespace DalleMex.CatsApplication
         {
             _application = new CatsApplication();
             _mainContext = _application.AddContext<MainContext>();
+            _application.AddContext<Game.GameContext>();
             _mainContext.OnAllContextsAdded();
             new ApplicationFlow(_mainContext).Start();
         }
@@ -39,6 +40,7 @@ namespace DalleMex.CatsApplication
         public static void Restart()
         {
             _instance._application.DisposeContext<MainContext>();
+            _instance._application.DisposeContext<Game.GameContext>();
             _instance.StartApplication();
         }
 

@@ -1,4 +1,5 @@
 using DalleMex.Libraries.Backend;
+using DalleMex.Test;
 using UnityEngine;
 
 namespace DalleMex.CatsApplication
@@ -85,6 +86,10 @@ namespace DalleMex.CatsApplication
             Log.Debug("ApplicationFlow: start-up data loaded");
             _mainContext.EventAggregator.Trigger(new ProgressLoadedEvent());
             _mainContext.EventAggregator.Trigger(new StartMainAndGameContextRequestedEvent());
+            if (_mainContext.GameSettings.Bot)
+            {
+                new TestBot();
+            }
         }
     }
 }

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using DalleMex.Common;
-using DalleMex.Common.Consts;
 using DalleMex.Game;
 using DalleMex.Presentation;
 using TMPro;

@@ -13,9 +13,9 @@ namespace DalleMex.Server
         public bool OfflineProgress;
         public string LoopId;
         public string StageId;
-        public List<HeroesSessionData> LeftHeroes;
+        public List<HeroSessionData> LeftHeroes;
         public List<WeaponSessionData> Weapons;
         public List<int> OfflineCheckpoints;
-        public List<HeroesSessionData> RightHeroes;
+        public List<HeroSessionData> RightHeroes;
     }
 }

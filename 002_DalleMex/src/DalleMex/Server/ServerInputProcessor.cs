@@ -1,6 +1,5 @@
 using DalleMex.CatsApplication;
 using DalleMex.Common;
-using DalleMex.Common.Consts;
 using DalleMex.Game;
 using UnityEngine;
 
