@@ -25,10 +25,7 @@ namespace DalleMex.Tests
 
         public BackendTests()
         {
-            int port = Run.FreePort();
-            _baseUrl = "http://localhost:" + port + "/";
-            _server = new BackendServer("localhost", port);
-            _server.Start();
+            _server = Run.StartServer(out _baseUrl);
             _requestFactory = new RequestFactory(new GameObject("Requests").AddComponent<CoroutineMonoBehaviour>());
             var deviceIdStorage = new DeviceIdStorage(_session);
             deviceIdStorage.Init();

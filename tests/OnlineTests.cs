@@ -22,10 +22,7 @@ namespace DalleMex.Tests
 
         public OnlineTests()
         {
-            int port = Run.FreePort();
-            _baseUrl = "http://localhost:" + port + "/";
-            _server = new BackendServer("localhost", port);
-            _server.Start();
+            _server = Run.StartServer(out _baseUrl);
         }
 
         public void Dispose()

@@ -39,6 +39,18 @@ namespace DalleMex.Tests
         }
 
         /// <summary>
+        /// Starts the backend stand-in on a free loopback port.
+        /// </summary>
+        public static GameServer.Server StartServer(out string baseUrl)
+        {
+            int port = FreePort();
+            baseUrl = "http://localhost:" + port + "/";
+            var server = new GameServer.Server("localhost", port);
+            server.Start();
+            return server;
+        }
+
+        /// <summary>
         /// Runs the Player on a build folder until its output satisfies the condition, it exits,
         /// or the time is up; returns what it printed.
         /// </summary>

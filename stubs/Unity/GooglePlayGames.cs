@@ -46,8 +46,7 @@ namespace GooglePlayGames
 
         public void SignOut()
         {
-            _localUser.SignIn(false);
-            _localUser.authenticated = false;
+            _localUser.SignOut();
         }
     }
 
@@ -55,12 +54,18 @@ namespace GooglePlayGames
     {
         private string _idToken;
 
-        public bool authenticated { get; internal set; }
+        public bool authenticated { get; private set; }
 
         internal void SignIn(bool withIdToken)
         {
             authenticated = true;
             _idToken = withIdToken ? "stand-in-google-id-token" : null;
+        }
+
+        internal void SignOut()
+        {
+            authenticated = false;
+            _idToken = null;
         }
 
         public string GetIdToken()
