@@ -22,6 +22,10 @@ namespace DalleMex.Tests
         public PresentationTests()
         {
             _context = new CatsApplication.CatsApplication().AddContext<GameContext>();
+            if (!SceneManager.GetActiveScene().IsValid())
+            {
+                SceneManager.CreateScene("TestScene");
+            }
         }
 
         public void Dispose()
