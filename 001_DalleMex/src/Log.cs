@@ -1,3 +1,4 @@
+using System;
 using DalleMex.Libraries.Logging;
 
 /// <summary>
@@ -9,25 +10,24 @@ public static class Log
 
     public static void Debug(string message)
     {
-        foreach (Writer writer in Logger.GetWriters())
-        {
-            writer.Debug(message);
-        }
+        Write(writer => writer.Debug(message));
     }
 
     public static void Warning(string message)
     {
-        foreach (Writer writer in Logger.GetWriters())
-        {
-            writer.Warning(message);
-        }
+        Write(writer => writer.Warning(message));
     }
 
     public static void Error(string message)
     {
+        Write(writer => writer.Error(message));
+    }
+
+    private static void Write(Action<Writer> write)
+    {
         foreach (Writer writer in Logger.GetWriters())
         {
-            writer.Error(message);
+            write(writer);
         }
     }
 }

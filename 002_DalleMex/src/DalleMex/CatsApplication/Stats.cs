@@ -9,12 +9,10 @@ namespace DalleMex.CatsApplication
     /// </summary>
     public class Stats : MonoBehaviour
     {
-        private EventAggregator _eventAggregator;
         private MainContext _mainContext;
 
         public void Init(EventAggregator eventAggregator, MainContext mainContext)
         {
-            _eventAggregator = eventAggregator;
             _mainContext = mainContext;
         }
 
@@ -29,12 +27,10 @@ namespace DalleMex.CatsApplication
     /// </summary>
     public class GCMonitor : MonoBehaviour
     {
-        private EventAggregator _eventAggregator;
         private int _collections;
 
         public void Init(EventAggregator eventAggregator)
         {
-            _eventAggregator = eventAggregator;
             _collections = GC.CollectionCount(0);
         }
 
