@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using DalleMex.CatsApplication;
 using DalleMex.Common;
 using DalleMex.Libraries.Backend;
@@ -16,7 +17,7 @@ namespace DalleMex.Tests
         [Fact]
         public void ClientStartRunsTheFlowAndReplacesTheSplashScene()
         {
-            string output = Run.Player(Run.Build("client"), null, o => o.Contains("Scene unloaded: SplashScene"));
+            string output = Run.Player(Run.Build("client"), null, o => o.Contains("Scene unloaded: SplashScene") && o.Contains("GCMonitor: collections"));
             string[] steps = { "ApplicationFlow: getting service urls", "GOOGLE Authenticate success=True", "ApplicationFlow: logged in as player", "ApplicationFlow: start-up data loaded", "Scene loaded: PreloaderScene", "Scene unloaded: SplashScene" };
             int at = 0;
             foreach (string step in steps)
@@ -24,6 +25,11 @@ namespace DalleMex.Tests
                 at = output.IndexOf(step, at, StringComparison.Ordinal);
                 Assert.True(at >= 0, step + " missing in\n" + output);
             }
+            // Outside production the stats log the player once logged in, and the GC monitor runs.
+            string player = Regex.Match(output, "logged in as player ([0-9]+)").Groups[1].Value;
+            Assert.Contains("Stats: player " + player, output);
+            Assert.Contains("GCMonitor: collections", output);
+            Assert.DoesNotContain("Exception", output);
         }
 
         [Fact]

@@ -95,7 +95,9 @@ namespace DalleMex.Tests
             settings.ErrorLogUrl = "";
             Log.Error("nowhere");
             model.Dispose();
-            Log.Logger.RemoveWriter(model);
+            settings.ErrorLogUrl = "http://logs";
+            settings.ErrorLogLevel = LogLevel.WARNING;
+            Log.Warning("disposed");
 
             Assert.NotEmpty(backend.Posted);
             Assert.All(backend.Posted, r => Assert.Equal("http://logs", r.Url));

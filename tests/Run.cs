@@ -45,7 +45,7 @@ namespace DalleMex.Tests
         {
             int port = FreePort();
             baseUrl = "http://localhost:" + port + "/";
-            var server = new GameServer.Server("localhost", port);
+            var server = new GameServer.Server(port);
             server.Start();
             return server;
         }
@@ -63,6 +63,8 @@ namespace DalleMex.Tests
                 info.ArgumentList.Add(argument);
             }
             info.Environment["UNITY_DATA_PATH"] = dataPath;
+            // A small first generation, so that the GC monitor of a short run sees collections.
+            info.Environment["DOTNET_GCgen0size"] = "0x10000";
             var output = new StringBuilder();
             using (Process process = Process.Start(info))
             {

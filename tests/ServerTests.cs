@@ -32,7 +32,7 @@ namespace DalleMex.Tests
 
             Assert.InRange((int)weak["ActualStage"], 4, 9);
             Assert.True((int)strong["MaxStagePerFight"] > (int)weak["MaxStagePerFight"]);
-            Assert.InRange((int)strong["ActualStage"], 1, 29);
+            Assert.True((int)strong["ActualStage"] > (int)weak["ActualStage"]);
             Assert.NotEmpty(weak["Stages"]);
             Assert.Empty(noLoot["Stages"]);
         }

@@ -50,8 +50,6 @@ namespace DalleMex.FightCore
 
     public class FightData
     {
-        public string Name;
-        public bool PlayerWin;
         /// <summary>
         /// Milliseconds.
         /// </summary>
@@ -138,7 +136,7 @@ namespace DalleMex.Game
                 double seconds = Math.Min(secondsToWin, secondsToLose);
                 Wound(playerUnits, (int)(enemyAttack * seconds));
                 Wound(enemyUnits, (int)(playerAttack * seconds));
-                results.Add(new FightData { Name = name + " wave " + (wave + 1), PlayerWin = playerWin, Duration = seconds * 1000 });
+                results.Add(new FightData { Duration = seconds * 1000 });
             }
             return results;
         }

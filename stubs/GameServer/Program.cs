@@ -1,6 +1,6 @@
 // Stand-in for the game's backend server: answers the addresses the client calls (service urls,
 // login, start-up data, command collections, any other POST) on this machine, and prints one line
-// per request. Usage: GameServer <port> [host]; the host defaults to GAME_SERVER_HOST, else localhost.
+// per request. Usage: GameServer <port>; it serves localhost.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -24,16 +24,15 @@ namespace DalleMex.GameServer
         /// </summary>
         public readonly List<string> Received = new List<string>();
 
-        public Server(string host, int port)
+        public Server(int port)
         {
-            _baseUrl = "http://" + host + ":" + port + "/";
+            _baseUrl = "http://localhost:" + port + "/";
             _listener.Prefixes.Add(_baseUrl);
         }
 
         public static void Main(string[] args)
         {
-            string host = args.Length > 1 ? args[1] : Environment.GetEnvironmentVariable("GAME_SERVER_HOST") ?? "localhost";
-            var server = new Server(host, int.Parse(args[0]));
+            var server = new Server(int.Parse(args[0]));
             server.Start();
             Console.WriteLine("Game server stand-in listening on " + server._baseUrl + "urls");
             Console.Out.Flush();

@@ -34,8 +34,6 @@ namespace DalleMex.Libraries.Payments
 
     public class PurchaseFailedEventArgs : EventArgs
     {
-        public string ProductId;
-        public string Reason;
     }
 
     public interface IPayments
@@ -71,7 +69,7 @@ namespace DalleMex.Libraries.Payments
 
         public void MakePurchase(string productStoreId, string productReferenceId)
         {
-            PurchaseFailedEvent?.Invoke(this, new PurchaseFailedEventArgs { ProductId = productStoreId, Reason = "unpaid" });
+            PurchaseFailedEvent?.Invoke(this, new PurchaseFailedEventArgs());
         }
 
         public ProductInfo GetProductInfo(string productId)

@@ -142,11 +142,7 @@ namespace UnityEngine
 
         public static float deltaTime { get; private set; }
 
-        public static float unscaledDeltaTime { get; private set; }
-
         public static float time { get; private set; }
-
-        public static int frameCount { get; private set; }
 
         public static float realtimeSinceStartup
         {
@@ -155,10 +151,8 @@ namespace UnityEngine
 
         internal static void Advance(float unscaled)
         {
-            unscaledDeltaTime = unscaled;
             deltaTime = unscaled * timeScale;
             time += deltaTime;
-            frameCount++;
         }
     }
 
@@ -199,7 +193,8 @@ namespace UnityEngine
     }
 
     /// <summary>
-    /// Reads &lt;dataPath&gt;/Resources/&lt;path&gt;.json or .txt as a TextAsset.
+    /// Reads &lt;dataPath&gt;/Resources/&lt;path&gt;.json or .txt as a TextAsset, or &lt;path&gt;.prefab (a
+    /// component type name a line) as a prefab GameObject.
     /// </summary>
     public static class Resources
     {
@@ -213,7 +208,17 @@ namespace UnityEngine
                     return new TextAsset(File.ReadAllText(file)) { name = path };
                 }
             }
-            return null;
+            string prefabFile = Path.Combine(Application.dataPath, "Resources", path + ".prefab");
+            if (!File.Exists(prefabFile))
+            {
+                return null;
+            }
+            var prefab = new GameObject(path, true);
+            foreach (string typeName in File.ReadAllLines(prefabFile).Select(l => l.Trim()).Where(l => l.Length > 0))
+            {
+                prefab.AddComponent(AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(typeName)).First(t => t != null));
+            }
+            return prefab;
         }
     }
 

@@ -1,4 +1,4 @@
-// Stand-in for the AppsFlyer attribution SDK (legacy Unity plugin): keeps the key, gives an id,
+// Stand-in for the AppsFlyer attribution SDK (legacy Unity plugin): gives an id,
 // and delivers organic conversion data to the named callback object on the next frame.
 using System;
 using System.Collections.Generic;
@@ -14,12 +14,10 @@ public class AppsFlyer : MonoBehaviour
         public const string CURRENCY = "af_currency";
     }
 
-    private static string _devKey;
     private static string _appsFlyerId;
 
     public static void setAppsFlyerKey(string key)
     {
-        _devKey = key;
     }
 
     public static void setIsDebug(bool shouldEnable)
@@ -32,7 +30,6 @@ public class AppsFlyer : MonoBehaviour
 
     public static void init(string devKey, string callbackObject)
     {
-        _devKey = devKey;
         _appsFlyerId = _appsFlyerId ?? DateTime.UtcNow.Ticks + "-" + Guid.NewGuid().ToString("N").Substring(0, 8);
         DOVirtual.DelayedCall(0f, () => GameObject.Find(callbackObject)?.SendMessage("didReceiveConversionData", "{\"af_status\":\"Organic\"}"));
     }

@@ -133,10 +133,19 @@ namespace UnityEngine
         internal readonly List<Component> Components = new List<Component>();
         internal SceneData Scene;
         internal bool Destroyed;
+        /// <summary>
+        /// A prefab loaded from Resources: copied by Instantiate, never live itself.
+        /// </summary>
+        internal readonly bool Asset;
 
-        public GameObject(string name)
+        public GameObject(string name) : this(name, false)
+        {
+        }
+
+        internal GameObject(string name, bool asset)
         {
             this.name = name;
+            Asset = asset;
             Scene = SceneManager.ActiveSceneData;
             transform = new Transform { gameObject = this, name = name };
             Components.Add(transform);
@@ -337,6 +346,10 @@ namespace UnityEngine
 
         internal static void Add(Component component)
         {
+            if (component.gameObject.Asset)
+            {
+                return;
+            }
             _components.Add(component);
             SendMessage(component, "Awake");
         }

@@ -15,11 +15,6 @@ namespace UnityEngine.Events
             _listeners.Add(call);
         }
 
-        public void RemoveListener(UnityAction call)
-        {
-            _listeners.Remove(call);
-        }
-
         public void Invoke()
         {
             foreach (UnityAction listener in _listeners.ToArray())
@@ -53,11 +48,6 @@ namespace UnityEngine
         public void SetTrigger(string name)
         {
             _parameters[name] = true;
-        }
-
-        public void ResetTrigger(string name)
-        {
-            _parameters[name] = false;
         }
     }
 }

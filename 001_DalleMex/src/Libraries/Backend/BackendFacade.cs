@@ -21,7 +21,6 @@ namespace DalleMex.Libraries.Backend
         public float REFRESH_SECONDS = 10f;
         public int NUMBER_OF_RETRY = 3;
 
-        private readonly IJsonParser _jsonParser;
         private readonly UrlsLoader _urlsLoader;
         private readonly LoginSystem _loginSystem;
         private readonly InitialDataLoader _initialDataLoader;
@@ -30,7 +29,6 @@ namespace DalleMex.Libraries.Backend
 
         public BackendFacade(IDeviceIdStorage deviceIdStorage, ILoginTokenStorage loginTokenStorage, IRequestFactory requestFactory, IJsonParser jsonParser, IJsonParser jsonParserPolymorph)
         {
-            _jsonParser = jsonParser;
             BackendTime = new BackendTime();
             _urlsLoader = new UrlsLoader(requestFactory, jsonParser);
             _loginSystem = new LoginSystem(deviceIdStorage, loginTokenStorage, jsonParser, requestFactory, jsonParserPolymorph);
@@ -40,18 +38,13 @@ namespace DalleMex.Libraries.Backend
 
             _urlsLoader.UrlsObtained += OnUrlsObtained;
             _loginSystem.PlayerLogged += OnPlayerLogged;
-            _initialDataLoader.DataLoaded += (sender, e) => DataLoaded?.Invoke(this, e);
-            _initialDataLoader.DataLoadFailed += (sender, e) => DataLoadFailed?.Invoke(this, e);
-            _initialDataLoader.AllDataLoaded += (sender, e) => AllDataLoaded?.Invoke(this, e);
+            _initialDataLoader.DataLoaded += OnDataLoaded;
+            _initialDataLoader.DataLoadFailed += OnDataLoadFailed;
+            _initialDataLoader.AllDataLoaded += OnAllDataLoaded;
             _commandsSender.ResponseReceivedEvent += OnCommandsResponse;
         }
 
         public BackendTime BackendTime { get; private set; }
-
-        public DateTime GetTime()
-        {
-            return BackendTime.GetTime();
-        }
 
         public void GetInitialUrls(string apiUrl, StoreType store, string clientVersion, string clientIdentifier = null)
         {
@@ -103,24 +96,9 @@ namespace DalleMex.Libraries.Backend
             _requestSystem.SendGetRequest(getId, onRequestRespondedHandler);
         }
 
-        public void SendApiGetRequest(string getId, EventHandler<RequestRespondedEventArgs> onRequestRespondedHandler = null)
-        {
-            _requestSystem.SendGetRequest(GetUrl(getId), onRequestRespondedHandler);
-        }
-
         public void SendPostRequest(RequestData inputData, EventHandler<RequestRespondedEventArgs> onPostCommandRespondedHandler = null)
         {
             _requestSystem.SendPostRequest(inputData, onPostCommandRespondedHandler);
-        }
-
-        public void SendApiPostCommand(IPostCommandInputData inputData, EventHandler<PostCommandRespondedEventArgs> onPostCommandRespondedHandler = null)
-        {
-            var requestData = new RequestData(GetUrl(inputData.ApiName)) { RequestType = RequestType.POST, DataJson = _jsonParser.SerializeObject(inputData) };
-            _requestSystem.SendPostRequest(requestData, (sender, e) =>
-            {
-                ResponseData response = e.ResponseCode == 200 ? _jsonParser.DeserializeObject<ResponseData>(e.ResponseData) : new ResponseData { Error = new ErrorData { Message = e.Error, Code = e.ResponseCode } };
-                onPostCommandRespondedHandler?.Invoke(this, new PostCommandRespondedEventArgs { Response = response });
-            });
         }
 
         public void Update(float deltaTime)
@@ -138,7 +116,8 @@ namespace DalleMex.Libraries.Backend
             {
                 BackendTime.SyncTime(e.BackendTime);
             }
-            UrlsObtained?.Invoke(this, e);
+            if (UrlsObtained == null) return;
+            UrlsObtained(this, e);
         }
 
         private void OnPlayerLogged(object sender, PlayerLoggedEventArgs e)
@@ -151,18 +130,39 @@ namespace DalleMex.Libraries.Backend
                 _initialDataLoader.Init(data.AuthenticationToken, data.PlayerId, data.InitialDataUrls);
                 _commandsSender.Init(GetUrl(Urls.COMMANDS), data.PlayerId, data.AuthenticationToken, COMMANDS_COLLECTION_SIZE, COMMANDS_AUTO_SEND_SECONDS, REFRESH_SECONDS, NUMBER_OF_RETRY);
             }
-            PlayerLogged?.Invoke(this, e);
+            if (PlayerLogged == null) return;
+            PlayerLogged(this, e);
+        }
+
+        private void OnDataLoaded(object sender, DataLoadedEventArgs e)
+        {
+            if (DataLoaded == null) return;
+            DataLoaded(this, e);
+        }
+
+        private void OnDataLoadFailed(object sender, DataLoadFailedEventArgs e)
+        {
+            if (DataLoadFailed == null) return;
+            DataLoadFailed(this, e);
+        }
+
+        private void OnAllDataLoaded(object sender, AllDataLoadedEventArgs e)
+        {
+            if (AllDataLoaded == null) return;
+            AllDataLoaded(this, e);
         }
 
         private void OnCommandsResponse(object sender, CommandsResponseReceivedEventArgs e)
         {
             if (e.Response.Success)
             {
-                CommandsReceived?.Invoke(this, new CommandsReceivedEventArgs { Response = e.Response, ResponseData = e.ResponseData });
+                if (CommandsReceived == null) return;
+                CommandsReceived(this, new CommandsReceivedEventArgs { Response = e.Response, ResponseData = e.ResponseData });
             }
             else
             {
-                CommandsReceiveFailed?.Invoke(this, new CommandsReceiveFailedEventArgs { Error = e.Response.Error });
+                if (CommandsReceiveFailed == null) return;
+                CommandsReceiveFailed(this, new CommandsReceiveFailedEventArgs { Error = e.Response.Error });
             }
         }
     }

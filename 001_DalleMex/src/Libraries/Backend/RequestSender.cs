@@ -81,12 +81,16 @@ namespace DalleMex.Libraries.Backend
             _request = null;
             EventHandler<RequestRespondedEventArgs> handler = _handler;
             _handler = null;
-            handler?.Invoke(this, response);
+            if (handler == null) return;
+            handler(this, response);
         }
 
         public void Dispose()
         {
-            _request?.Abort();
+            if (_request != null)
+            {
+                _request.Abort();
+            }
             _request = null;
             _handler = null;
         }

@@ -161,6 +161,7 @@ namespace DalleMex.CatsApplication
         public void Dispose()
         {
             Application.logMessageReceived -= OnLogMessage;
+            Log.Logger.RemoveWriter(this);
         }
     }
 }

@@ -45,7 +45,7 @@ namespace DalleMex.CatsApplication
         {
             if (!e.Success)
             {
-                Log.Error("ApplicationFlow: service urls not obtained: " + e.Error?.Message);
+                Log.Error("ApplicationFlow: service urls not obtained: " + (e.Error == null ? null : e.Error.Message));
                 return;
             }
             _mainContext.GooglePlayGamesModel.Start();

@@ -81,9 +81,13 @@ namespace DalleMex.Game
     {
         public DefinitionsModel(DefinitionsData data)
         {
-            CampaignDefModel = new DefModel<CampaignDefData>(data?.Campaign);
-            TowerDefModel = new DefModel<TowerDefData>(data?.Tower);
-            DungeonDefModel = new DefModel<DungeonDefData>(data?.Dungeon);
+            if (data == null)
+            {
+                data = new DefinitionsData();
+            }
+            CampaignDefModel = new DefModel<CampaignDefData>(data.Campaign);
+            TowerDefModel = new DefModel<TowerDefData>(data.Tower);
+            DungeonDefModel = new DefModel<DungeonDefData>(data.Dungeon);
         }
 
         public DefModel<CampaignDefData> CampaignDefModel { get; private set; }

@@ -83,7 +83,8 @@ namespace DalleMex.Presentation
 
         public void ProvideData(Transform transform, int idx)
         {
-            UpdateCellEvent?.Invoke(transform, idx);
+            if (UpdateCellEvent == null) return;
+            UpdateCellEvent(transform, idx);
         }
     }
 
