@@ -67,6 +67,29 @@ namespace DalleMex.Tests
             Assert.Equal(_baseUrl + "login", _backend.GetUrl(Urls.LOGIN));
             Assert.Equal(_baseUrl + "events/:event_name:", _backend.GetUrl("dwh_events"));
             Assert.Equal("", _backend.GetUrl("unknown"));
+
+            bool again = false;
+            _backend.UrlsObtained += (s, e) => again = e.Success;
+            _backend.GetInitialUrls(_baseUrl + "urls", StoreType.GooglePlay, "1.0");
+            Assert.True(Pump(() => again));
+            Assert.Equal(_baseUrl + "login", _backend.GetUrl(Urls.LOGIN));
+
+            var failure = new RequestRespondedEventArgs { ResponseCode = 200, ResponseData = "{\"Success\":false,\"Error\":{\"Code\":3,\"Message\":\"down\"}}" };
+            var loader = new UrlsLoader(new AnsweredRequests { Response = failure }, new JsonParserPolymorph());
+            UrlsObtainedEventArgs obtained = null;
+            loader.UrlsObtained += (s, e) => obtained = e;
+            loader.GetUrls(_baseUrl + "urls", StoreType.GooglePlay, "1.0");
+            loader.Update(0.02f);
+            Assert.False(obtained.Success);
+            Assert.Equal("down", obtained.Error.Message);
+        }
+
+        private class AnsweredRequests : IRequestFactory, IRequest
+        {
+            public RequestRespondedEventArgs Response { get; set; }
+            public bool IsDone { get { return true; } }
+            public IRequest CreateRequest(RequestData requestData) { return this; }
+            public void Abort() { }
         }
 
         [Fact]

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
+using System.Runtime.Serialization;
 using System.Text.RegularExpressions;
 using DalleMex.CatsApplication;
 using DalleMex.Common;
@@ -83,6 +84,8 @@ namespace DalleMex.Tests
             Assert.Equal(new byte[] { 1, 2 }, store.LoadBytes("t_bytes"));
             Assert.Equal(new List<int> { 3, 4 }, LocalStore.LoadBinary("t_binary"));
             Assert.True(store.Lookup("t_binary"));
+            store.SaveBinary(new Version(1, 2), "t_binary");
+            Assert.Throws<SerializationException>(() => LocalStore.LoadBinary("t_binary"));
             foreach (string file in new[] { "t_session.json", "t_bytes", "t_binary" })
             {
                 store.Delete(file);

@@ -114,6 +114,8 @@ namespace DalleMex.Tests
             var writer = new DatabaseWriter(root, "linux", new Session(new DummyLocalStore()), LogLevel.ERROR, _baseUrl + "logs");
             UnityEngine.Debug.LogError("boom");
             Assert.True(Run.Frames(() => Received("POST /logs {\"level\":\"ERROR\",\"message\":\"boom\"")));
+            writer.Error("direct");
+            Assert.True(Run.Frames(() => Received("POST /logs {\"level\":\"ERROR\",\"message\":\"direct\"")));
             ((IDisposable)writer).Dispose();
             Log.Logger.RemoveWriter(writer);
             UnityEngine.Object.Destroy(root.gameObject);

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Text.RegularExpressions;
 using DalleMex.CatsApplication;
 using DalleMex.Game;
@@ -34,6 +35,7 @@ namespace DalleMex.Tests
             Assert.True((int)strong["MaxStagePerFight"] > (int)weak["MaxStagePerFight"]);
             Assert.True((int)strong["ActualStage"] > (int)weak["ActualStage"]);
             Assert.NotEmpty(weak["Stages"]);
+            Assert.Equal((int)weak["ActualStage"], (int)weak["Stages"].OrderBy(s => (int)s["Wins"]).Last()["Stage"]);
             Assert.Empty(noLoot["Stages"]);
         }
 

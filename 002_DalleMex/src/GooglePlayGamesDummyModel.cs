@@ -20,14 +20,15 @@ public class GooglePlayGamesDummyModel : IGooglePlayGamesModel
     
     private void Authenticate()
     {
+        if (_eventAggregator == null)
+            return;
         Log.Debug("GooglePlayGamesDummyModel: Authenticate");
         _eventAggregator.Trigger(new GoogleLoginProcessedEvent { Success = true });
     }
     
     public void Dispose()
     {
-        // Clearing the aggregator makes a pending delayed Authenticate throw if it fires after
-        // Dispose.
+        // A delayed Authenticate that fires after Dispose finds no aggregator and does nothing.
         _eventAggregator = null;
     }
 }

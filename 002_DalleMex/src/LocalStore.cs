@@ -1,4 +1,7 @@
+using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Threading;
 using DalleMex.Common;
@@ -44,9 +47,10 @@ public class LocalStore : ILocalStore
     public void SaveBinary(object data, string fileName)
     {
         var bf = new BinaryFormatter();
-        var file = File.Create(Application.persistentDataPath + "/" + fileName);
-        bf.Serialize(file, data);
-        file.Close();
+        using (var file = File.Create(Application.persistentDataPath + "/" + fileName))
+        {
+            bf.Serialize(file, data);
+        }
     }
 
     public bool Lookup(string fileName)
@@ -62,12 +66,37 @@ public class LocalStore : ILocalStore
         object data = null;
         if (File.Exists(filePath))
         {
-            var bf = new BinaryFormatter();
-            var file = File.Open(filePath, FileMode.Open);
-            data = bf.Deserialize(file);
-            file.Close();
+            var bf = new BinaryFormatter { Binder = new SaveTypesBinder() };
+            using (var file = File.Open(filePath, FileMode.Open))
+            {
+                data = bf.Deserialize(file);
+            }
         }
         return data;
+    }
+
+    /// <summary>
+    /// A save file may only hold this game's types, primitives, strings, and arrays and lists of
+    /// them; any other type in the file stops the load.
+    /// </summary>
+    private class SaveTypesBinder : SerializationBinder
+    {
+        public override Type BindToType(string assemblyName, string typeName)
+        {
+            var type = Type.GetType(typeName + ", " + assemblyName, true);
+            if (!IsSaveType(type))
+                throw new SerializationException($"Not a save type: {typeName}");
+            return type;
+        }
+
+        private static bool IsSaveType(Type type)
+        {
+            if (type.IsArray)
+                return IsSaveType(type.GetElementType());
+            if (type.IsGenericType)
+                return type.GetGenericTypeDefinition() == typeof(List<>) && IsSaveType(type.GetGenericArguments()[0]);
+            return type.IsPrimitive || type == typeof(string) || type.Assembly == typeof(LocalStore).Assembly || type.Assembly == typeof(Session).Assembly;
+        }
     }
 
     public void Delete(string fileName)

@@ -120,14 +120,12 @@ namespace DalleMex.Libraries.Backend
                 {
                     backendTime = urlsResponseData.Time;
 
-                    // Accesses Data before checking Urls, so a response without Data throws here.
-                    if (urlsResponseData.Data.Urls != null)
+                    if (urlsResponseData.Data != null && urlsResponseData.Data.Urls != null)
                     {
                         foreach (var urlData in urlsResponseData.Data.Urls)
                         {
-                            // Add throws on a duplicate name, including one already stored by an
-                            // earlier GetUrls call.
-                            _urlsDictionary.Add(urlData.Name, urlData.Url);
+                            // A later GetUrls call replaces the address stored under the same name.
+                            _urlsDictionary[urlData.Name] = urlData.Url;
                         }
                     }
 

@@ -43,7 +43,7 @@ namespace DalleMex.CatsApplication
                 trace_stack = new[] { stackTrace }
             });
 
-            var rawData = System.Text.Encoding.ASCII.GetBytes(jsonData.ToCharArray());
+            var rawData = System.Text.Encoding.UTF8.GetBytes(jsonData.ToCharArray());
             var request = new WWW(_apiUrl, rawData);
 
             yield return request;
@@ -70,7 +70,7 @@ namespace DalleMex.CatsApplication
 
         public override void Error<S>(S message)
         {
-            if ((LogLevel & LogLevel.ERROR) == LogLevel.ERROR)
+            if ((LogLevel & LogLevel.ERROR) != LogLevel.ERROR)
                 return;
             {
                 var flagType = LogLevel.ERROR;

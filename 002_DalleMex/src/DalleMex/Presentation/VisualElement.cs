@@ -71,9 +71,10 @@ namespace DalleMex.Presentation
                 return;
             }
             
-            // Removes by name only, so destroying an ignored duplicate also drops the registered
-            // element with the same name.
-            _visualElements[scene].Remove(buttonElement.gameObject.name);
+            // Only the registered element leaves; destroying an ignored duplicate keeps it.
+            VisualElement registered;
+            if (_visualElements[scene].TryGetValue(buttonElement.gameObject.name, out registered) && registered == buttonElement)
+                _visualElements[scene].Remove(buttonElement.gameObject.name);
         }
 
         public static VisualElement Get(string scene, string name)

@@ -93,6 +93,7 @@ namespace DalleMex.Server
             double duration = 0;
 
             var playerWin = CalculateStage(stageId, playerFightTeam, out var results);
+            var foughtStageId = stageId;
 
             if (playerWin)
             {
@@ -129,7 +130,7 @@ namespace DalleMex.Server
 
             if (playerWin && _lootTimeLeft > 0)
             {
-                _output.AddWin(stageId - 1);
+                _output.AddWin(foughtStageId);
             }
 
             return duration;

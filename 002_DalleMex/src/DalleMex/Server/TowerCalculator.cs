@@ -30,9 +30,10 @@ namespace DalleMex.Server
 
         public void Update()
         {
+            IsFinished = true;
         }
 
-        public bool IsFinished { get; }
+        public bool IsFinished { get; private set; }
 
         public void Calculate()
         {
