@@ -201,7 +201,7 @@ namespace DalleMex.Tests
             MainContext before = Main;
             if (secondsSinceNoRestart >= 0)
             {
-                before.EventAggregator.Trigger(new ApplicationPauseModel.NoResetartRequestedEvent());
+                before.EventAggregator.Trigger(new ApplicationPauseModel.NoRestartRequestedEvent());
                 object model = Field(before, "_applicationPauseModel");
                 SetField(model, "_noRestartRequestedTime", DateTime.UtcNow.AddSeconds(-secondsSinceNoRestart));
             }
@@ -229,7 +229,7 @@ namespace DalleMex.Tests
             var events = new List<string>();
             EventAggregator aggregator = Main.EventAggregator;
             aggregator.Register<PurchaseStartedEvent>(e => events.Add("started"));
-            aggregator.Register<ApplicationPauseModel.NoResetartRequestedEvent>(e => events.Add("no restart"));
+            aggregator.Register<ApplicationPauseModel.NoRestartRequestedEvent>(e => events.Add("no restart"));
             aggregator.Register<PurchaseFailedEvent>(e => events.Add("failed"));
             aggregator.Register<PurchaseVerifiedEvent>(e => events.Add("verified"));
 

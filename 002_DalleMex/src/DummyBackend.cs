@@ -7,9 +7,9 @@ public class DummyBackend : IBackendFacade
 {
     private readonly ISession _session;
 
-    public DummyBackend(ISession Session)
+    public DummyBackend(ISession session)
     {
-        _session = Session;
+        _session = session;
         BackendTime = new BackendTime();
         BackendTime.SyncTime(DateTime.UtcNow);
     }

@@ -30,7 +30,7 @@ namespace DalleMex.Libraries.Backend
         private readonly IRequestFactory _requestFactory;
         private readonly IJsonParser _jsonParser;
 
-        #endregion OnlineDataLoader
+        #endregion fields
 
 
         #region events

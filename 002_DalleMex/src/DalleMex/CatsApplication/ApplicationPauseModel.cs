@@ -19,10 +19,10 @@ namespace DalleMex.CatsApplication
         {
             _restartOnResume = true;
             _eventAggregator = eventAggregator;
-            _eventAggregator.Register<NoResetartRequestedEvent>(OnNoRestartRequested, HandlerPriority.Highest, false);
+            _eventAggregator.Register<NoRestartRequestedEvent>(OnNoRestartRequested, HandlerPriority.Highest, false);
         }
 
-        private void OnNoRestartRequested(NoResetartRequestedEvent evt)
+        private void OnNoRestartRequested(NoRestartRequestedEvent evt)
         {
             _restartOnResume = false;
             _noRestartRequestedTime = DateTime.UtcNow;

@@ -30,7 +30,7 @@ namespace DalleMex.CatsApplication
 
     public partial class ApplicationPauseModel
     {
-        public class NoResetartRequestedEvent
+        public class NoRestartRequestedEvent
         {
         }
     }

@@ -107,8 +107,8 @@ namespace DalleMex.CatsApplication
             {
                 IDeviceIdStorage deviceIdStorage = new DeviceIdStorage(Session);
                 deviceIdStorage.Init();
-                IRequestFactory RequestFactory = new RequestFactory(CoroutineStarter);
-                Backend = new BackendFacade(deviceIdStorage, LoginTokenStorage, RequestFactory, jsonPolymorphParser, jsonPolymorphParser);
+                IRequestFactory requestFactory = new RequestFactory(CoroutineStarter);
+                Backend = new BackendFacade(deviceIdStorage, LoginTokenStorage, requestFactory, jsonPolymorphParser, jsonPolymorphParser);
                 (Backend as BackendFacade).COMMANDS_COLLECTION_SIZE = 50;
             }
             else

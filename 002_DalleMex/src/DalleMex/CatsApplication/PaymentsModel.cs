@@ -86,7 +86,7 @@ public class PaymentsModel : PixelModel<MainContext>
 		Context.EventAggregator.Trigger(typeof(PurchaseStartedEvent));
 		// Requested before the purchase starts so that the app leaving for the store UI does not
 		// trigger a restart.
-		Context.EventAggregator.Trigger(new ApplicationPauseModel.NoResetartRequestedEvent());
+		Context.EventAggregator.Trigger(new ApplicationPauseModel.NoRestartRequestedEvent());
 		
 		_payments.MakePurchase(productStoreId, productReferenceId);
 	}

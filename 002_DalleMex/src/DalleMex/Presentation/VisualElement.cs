@@ -62,9 +62,9 @@ namespace DalleMex.Presentation
             }
         }
 
-        private static void Unregister(VisualElement buttonElement)
+        private static void Unregister(VisualElement visualElement)
         {
-            string scene = buttonElement.gameObject.scene.name;
+            string scene = visualElement.gameObject.scene.name;
             
             if (_visualElements == null || scene == null || !_visualElements.ContainsKey(scene))
             {
@@ -73,8 +73,8 @@ namespace DalleMex.Presentation
             
             // Only the registered element leaves; destroying an ignored duplicate keeps it.
             VisualElement registered;
-            if (_visualElements[scene].TryGetValue(buttonElement.gameObject.name, out registered) && registered == buttonElement)
-                _visualElements[scene].Remove(buttonElement.gameObject.name);
+            if (_visualElements[scene].TryGetValue(visualElement.gameObject.name, out registered) && registered == visualElement)
+                _visualElements[scene].Remove(visualElement.gameObject.name);
         }
 
         public static VisualElement Get(string scene, string name)

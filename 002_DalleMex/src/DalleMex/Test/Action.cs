@@ -31,7 +31,7 @@ namespace DalleMex.Test
         {
             base.Execute(testBotTest);
             // Does nothing itself and moves straight to the next action.
-            testBotTest.ExecuteNextActon();
+            testBotTest.ExecuteNextAction();
         }
     }
 }

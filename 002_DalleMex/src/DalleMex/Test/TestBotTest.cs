@@ -22,10 +22,10 @@ namespace DalleMex.Test
 
         public void Execute()
         {
-            ExecuteNextActon();
+            ExecuteNextAction();
         }
 
-        public void ExecuteNextActon()
+        public void ExecuteNextAction()
         {
             _actionIndex++;
             if (_actionIndex >= _actions.Count)
@@ -51,7 +51,7 @@ namespace DalleMex.Test
                 return;
             }
             button.onClick.Invoke();
-            ExecuteNextActon();
+            ExecuteNextAction();
         }
     }
 
