@@ -19,17 +19,16 @@ public class DotNetJsonParser : IJsonParser
 	{
 		// The string is encoded as UTF-16 (Encoding.Unicode), which DataContractJsonSerializer
 		// detects when reading.
-		using (var _stream = new MemoryStream(Encoding.Unicode.GetBytes(value)))
+		using (var stream = new MemoryStream(Encoding.Unicode.GetBytes(value)))
 		{
-			var _settings = new DataContractJsonSerializerSettings();
-			_settings.DateTimeFormat = new DateTimeFormat("yyyy'-'MM'-'dd'T'HH':'mm':'ssK");
+			var settings = new DataContractJsonSerializerSettings();
+			settings.DateTimeFormat = new DateTimeFormat("yyyy'-'MM'-'dd'T'HH':'mm':'ssK");
 			// Every subtype that can appear polymorphically must be added to KnownTypes before
 			// parsing.
-			_settings.KnownTypes = KnownTypes;
+			settings.KnownTypes = KnownTypes;
 			
-			var _serializer = new DataContractJsonSerializer(type, _settings);
-			var _value = _serializer.ReadObject(_stream);
-			return _value;
+			var serializer = new DataContractJsonSerializer(type, settings);
+			return serializer.ReadObject(stream);
 		}
 	}
 
@@ -37,15 +36,15 @@ public class DotNetJsonParser : IJsonParser
 	{
 		// Serializes by the object's runtime type, so the fields of a subclass are included. A
 		// null value throws.
-		var _serializer = new DataContractJsonSerializer(value.GetType());
-		var _s = new MemoryStream();
-		_serializer.WriteObject(_s, value);
-		_s.Position = 0;
-		var _sr = new StreamReader(_s);
-		var _value = _sr.ReadToEnd();
-		_sr.Close();
-		_s.Close();
+		var serializer = new DataContractJsonSerializer(value.GetType());
+		var stream = new MemoryStream();
+		serializer.WriteObject(stream, value);
+		stream.Position = 0;
+		var reader = new StreamReader(stream);
+		var json = reader.ReadToEnd();
+		reader.Close();
+		stream.Close();
 	
-		return _value;
+		return json;
 	}
 }

@@ -167,11 +167,11 @@ public class GooglePlayGamesModel : IGooglePlayGamesModel, IDisposable
 
 	private string GetPlayerIdToken()
 	{
-		PlayGamesLocalUser _googleUser = null;
+		PlayGamesLocalUser googleUser = null;
 		try
 		{
-			_googleUser = (PlayGamesLocalUser)Social.localUser;
-			return _googleUser.GetIdToken();
+			googleUser = (PlayGamesLocalUser)Social.localUser;
+			return googleUser.GetIdToken();
 		}
 		catch
 		{
@@ -232,8 +232,8 @@ public class GooglePlayGamesModel : IGooglePlayGamesModel, IDisposable
 	{
 		for (var i = 0; i < 10; ++i)
 		{
-			var _token = ((PlayGamesLocalUser)Social.localUser).GetIdToken();
-			if (string.IsNullOrEmpty(_token))
+			var token = ((PlayGamesLocalUser)Social.localUser).GetIdToken();
+			if (string.IsNullOrEmpty(token))
 			{
 				Log.Debug("No token yet. Retry=" + i);
 				yield return new WaitForSeconds(.5f);

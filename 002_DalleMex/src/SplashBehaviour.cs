@@ -45,7 +45,7 @@ public class SplashBehaviour : MonoBehaviour
 		{
 			splashCanvasGroup.DOFade(0, LOGO_FADE_OUT_TIME).SetEase(Ease.OutExpo).SetDelay(LOGO_STAY_TIME).OnComplete(() =>
 			{
-				preloaderCanvasGroup.DOFade(1, LOGO_FADE_OUT_TIME).SetEase(Ease.OutExpo).OnComplete(() =>
+				preloaderCanvasGroup.DOFade(1, SPLASH_FADE_IN_TIME).SetEase(Ease.OutExpo).OnComplete(() =>
 				{
 					splashFinished = true;
 				});

@@ -30,8 +30,8 @@ namespace DalleMex.CatsApplication
                 Os = Application.platform.ToString(),
                 OsVersion = SystemInfo.operatingSystem,
                 DeviceModel = SystemInfo.deviceModel,
-                SystemMemorySize = (int)SystemInfo.systemMemorySize,
-                GraphicsMemorySize = (int)SystemInfo.graphicsMemorySize,
+                SystemMemorySize = SystemInfo.systemMemorySize,
+                GraphicsMemorySize = SystemInfo.graphicsMemorySize,
                 Language = Application.systemLanguage.ToString()
             };
         }

@@ -27,7 +27,7 @@ namespace DalleMex.CatsApplication
             if ((LogLevel & LogLevel.ERROR) != LogLevel.ERROR)
                 return;
             if (type == LogType.Error || type == LogType.Exception)
-                _coroutineStarter.StartCoroutine(Send(condition, Libraries.Logging.LogLevel.ERROR, stackTrace));
+                _coroutineStarter.StartCoroutine(Send(condition, LogLevel.ERROR, stackTrace));
         }
 
         private IEnumerator Send(string message, LogLevel logLevel, string stackTrace = null)
@@ -54,30 +54,21 @@ namespace DalleMex.CatsApplication
 
         public override void Debug<S>(S message)
         {
-            var flagType = LogLevel.DEBUG;
-            var flagContains = (flagType & LogLevel) != 0;
-            if (flagContains)
-                _coroutineStarter.StartCoroutine(Send(message.ToString(), flagType));
+            if ((LogLevel.DEBUG & LogLevel) != 0)
+                _coroutineStarter.StartCoroutine(Send(message.ToString(), LogLevel.DEBUG));
         }
 
         public override void Warning<S>(S message)
         {
-            var flagType = LogLevel.WARNING;
-            var flagContains = (flagType & LogLevel) != 0;
-            if (flagContains)
-                _coroutineStarter.StartCoroutine(Send(message.ToString(), flagType));
+            if ((LogLevel.WARNING & LogLevel) != 0)
+                _coroutineStarter.StartCoroutine(Send(message.ToString(), LogLevel.WARNING));
         }
 
         public override void Error<S>(S message)
         {
             if ((LogLevel & LogLevel.ERROR) != LogLevel.ERROR)
                 return;
-            {
-                var flagType = LogLevel.ERROR;
-                var flagContains = (flagType & LogLevel) != 0;
-                if (flagContains)
-                    _coroutineStarter.StartCoroutine(Send(message.ToString(), flagType));
-            }
+            _coroutineStarter.StartCoroutine(Send(message.ToString(), LogLevel.ERROR));
         }
 
         protected override void Dispose(bool disposing)

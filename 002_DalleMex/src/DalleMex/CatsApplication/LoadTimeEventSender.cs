@@ -23,14 +23,14 @@ namespace DalleMex.CatsApplication
 
 		public void Tick()
 		{
-			var _records = LoadTimeTracker.GetReadyRecords();
-			foreach (var _record in _records)
+			var records = LoadTimeTracker.GetReadyRecords();
+			foreach (var record in records)
 			{
-				TrackEvent(_record.Action.ToString(), _record.Step.ToString(), _record.Order, _record.IsFinal, _record.TotalTime, _record.StepTime);
+				TrackEvent(record.Action.ToString(), record.Step.ToString(), record.Order, record.IsFinal, record.TotalTime, record.StepTime);
 				// Each step is marked as sent so the next tick does not send it again.
-				LoadTimeTracker.SetTracked(_record.Step);
+				LoadTimeTracker.SetTracked(record.Step);
 
-				if (_record.IsFinal == true)
+				if (record.IsFinal == true)
 				{
 					_modelsContainer.RemoveTickable(this);
 				}
@@ -39,15 +39,15 @@ namespace DalleMex.CatsApplication
 
 		private void TrackEvent(string action, string stepName, int stepOrder, bool isFinal, float totalTime, float stepTime)
 		{
-			var _eventData = new LoadTimeTrackData();
-			_eventData.Capabilities = _capabilitiesData;
-			_eventData.Action = action;
-			_eventData.StepName = stepName;
-			_eventData.StepOrder = stepOrder;
-			_eventData.IsFinal = isFinal;
-			_eventData.TotalTime = totalTime;
-			_eventData.StepTime = stepTime;
-			_trackingModel.TrackEvent(LoadTimeTrackData.EventType, _eventData);
+			var eventData = new LoadTimeTrackData();
+			eventData.Capabilities = _capabilitiesData;
+			eventData.Action = action;
+			eventData.StepName = stepName;
+			eventData.StepOrder = stepOrder;
+			eventData.IsFinal = isFinal;
+			eventData.TotalTime = totalTime;
+			eventData.StepTime = stepTime;
+			_trackingModel.TrackEvent(LoadTimeTrackData.EventType, eventData);
 		}
 	}
 }

@@ -15,13 +15,13 @@ namespace DalleMex.CatsApplication
 
 		public static void StartCounting(LoadAction action, LoadStep step, bool isFinal = false)
 		{
-			var _time = new TimeRecord();
-			_time.Action = action;
-			_time.Step = step;
+			var time = new TimeRecord();
+			time.Action = action;
+			time.Step = step;
 			// Order is the start sequence, starting at 0 and reset by Dispose.
-			_time.Order = _stepOrder;
-			_time.IsFinal = isFinal;
-			_time.StartTime = GetTime();
+			time.Order = _stepOrder;
+			time.IsFinal = isFinal;
+			time.StartTime = GetTime();
 
 			_stepOrder++;
 
@@ -32,10 +32,10 @@ namespace DalleMex.CatsApplication
 				// Measuring from the offset means ShowSplash also counts time before
 				// StartCounting. For example, an offset of 0 and a stop at 2.5 s gives a StepTime
 				// of 2.5.
-				_time.StartTime = _timeOffset;
+				time.StartTime = _timeOffset;
 			}
 
-			_times.Add(step, _time);
+			_times.Add(step, time);
 		}
 
 		private static float GetTime()
@@ -46,35 +46,35 @@ namespace DalleMex.CatsApplication
 		public static void StopCounting(LoadStep step)
 		{
 			// Throws if the step was never started.
-			var _time = _times[step];
-			var _stopTime = GetTime();
+			var time = _times[step];
+			var stopTime = GetTime();
 
-			_time.StepTime = _stopTime - _time.StartTime;
-			_time.TotalTime = _stopTime - _timeOffset;
-			_time.Stopped = true;
-			// TimeRecord is written back after editing, which would matter if it is a value type.
-			_times[step] = _time;
-			Debug.Log("Step: " + step + ", duration: " + _time.StepTime);
+			time.StepTime = stopTime - time.StartTime;
+			time.TotalTime = stopTime - _timeOffset;
+			time.Stopped = true;
+			// TimeRecord is a struct, so the edited copy is written back.
+			_times[step] = time;
+			Debug.Log("Step: " + step + ", duration: " + time.StepTime);
 		}
 
 		public static List<TimeRecord> GetReadyRecords()
 		{
-			var _records = new List<TimeRecord>();
-			foreach (var _record in _times)
+			var records = new List<TimeRecord>();
+			foreach (var record in _times)
 			{
-				if (_record.Value.Tracked == false && _record.Value.Stopped == true)
+				if (record.Value.Tracked == false && record.Value.Stopped == true)
 				{
-					_records.Add(_record.Value);
+					records.Add(record.Value);
 				}
 			}
-			return _records;
+			return records;
 		}
 
 		public static void SetTracked(LoadStep step)
 		{
-			var _record = _times[step];
-			_record.Tracked = true;
-			_times[step] = _record;
+			var record = _times[step];
+			record.Tracked = true;
+			_times[step] = record;
 		}
 
 		public static void Dispose()

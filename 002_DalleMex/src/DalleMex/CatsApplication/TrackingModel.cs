@@ -31,15 +31,15 @@ namespace DalleMex.CatsApplication
 		//----------------------------------------------------------------------
 		public void TrackEvent(string eventType, TrackData trackData)
 		{
-			var _url = _backend.GetUrl("dwh_events");
+			var url = _backend.GetUrl("dwh_events");
 			// The event type is placed into the URL template's ":event_name:" placeholder.
-			_url = _url.Replace(":event_name:", eventType);
-			var _request = new RequestData(_url);
-			_request.RequestType = RequestType.POST;
+			url = url.Replace(":event_name:", eventType);
+			var request = new RequestData(url);
+			request.RequestType = RequestType.POST;
 	
-			_request.DataJson = _jsonParser.SerializeObject(trackData);
+			request.DataJson = _jsonParser.SerializeObject(trackData);
 			// The response handler is empty, so failed posts are neither retried nor reported.
-			_backend.SendPostRequest(_request, OnEventPostResponseHandler);	
+			_backend.SendPostRequest(request, OnEventPostResponseHandler);	
 		}
 
 		private void OnEventPostResponseHandler(object sender, RequestRespondedEventArgs e)

@@ -90,8 +90,6 @@ namespace DalleMex.Server
 
         private double CalculateOneStage(ref int stageId, FightTeam playerFightTeam)
         {
-            double duration = 0;
-
             var playerWin = CalculateStage(stageId, playerFightTeam, out var results);
             var foughtStageId = stageId;
 
@@ -110,15 +108,13 @@ namespace DalleMex.Server
 
             stageId = ClampStage(stageId);
             
-            double tempDuration = StageEndDuration;
+            double duration = StageEndDuration;
 
             foreach (var stageData in results)
             {
-                tempDuration += RunToStartPositionsDuration;
-                tempDuration += stageData.Duration;
+                duration += RunToStartPositionsDuration;
+                duration += stageData.Duration;
             }
-
-            duration += tempDuration;
 
             if (stageId == _maxPossibleStage)
             {
