@@ -26,7 +26,7 @@ namespace DalleMex.Tests
 
         public static string Build(string name)
         {
-            return Path.Combine(Root, "002_DalleMex", name);
+            return Path.Combine(Root, "DalleMex.Game", name);
         }
 
         public static int FreePort()
