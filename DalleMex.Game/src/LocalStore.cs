@@ -56,8 +56,7 @@ public class LocalStore : ILocalStore
     public bool Lookup(string fileName)
     {
         var filePath = Application.persistentDataPath + "/" + fileName;
-        var fileAlreadyExists = File.Exists(filePath);
-        return fileAlreadyExists;
+        return File.Exists(filePath);
     }
 
     public static object LoadBinary(string fileName)

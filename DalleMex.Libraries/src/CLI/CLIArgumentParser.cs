@@ -40,9 +40,7 @@ namespace DalleMex.CLI
         public T Parse()
         {
             string[] values = Environment.GetCommandLineArgs();
-            T options = Parse(values);
-
-            return options;
+            return Parse(values);
         }
 
         public T Parse(string[] arguments)

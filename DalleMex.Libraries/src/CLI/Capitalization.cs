@@ -33,10 +33,9 @@ namespace DalleMex.CLI
 
         private string EvaluatorHandler(System.Text.RegularExpressions.Match m)
         {
-            var evaluatedString = m.Value.Replace(_separator.ToString(), string.Empty)
+            return m.Value.Replace(_separator.ToString(), string.Empty)
                 .Substring(0, 1)
                 .ToUpper();
-            return evaluatedString;
         }
     }
 }

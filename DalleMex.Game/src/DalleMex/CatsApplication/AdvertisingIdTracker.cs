@@ -26,7 +26,7 @@ namespace DalleMex.CatsApplication
                 Disabled = !trackingEnabled,
                 IdType = "AAID"
             };
-            _trackingModel.TrackEvent("device_ad_id_obtained", trackData);
+            _trackingModel.TrackEvent(DeviceAdIdObtainedTrackData.EventType, trackData);
         }
     }
 }

@@ -42,7 +42,7 @@ namespace DalleMex.CatsApplication
 				AppsflyerTrackData data = new AppsflyerTrackData();
 				data.AppsflyerId = AppsFlyerTrackerCallbacks.AppsFlyerId;
 				data.AppsflyerData = AppsFlyerTrackerCallbacks.ConversionData;
-				_trackingModel.TrackEvent("appsflyer", data);
+				_trackingModel.TrackEvent(AppsflyerTrackData.EventType, data);
 			}
         }
 

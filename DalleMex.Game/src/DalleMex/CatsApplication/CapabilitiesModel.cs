@@ -38,7 +38,7 @@ namespace DalleMex.CatsApplication
         
         private void TrackEvent()
         {
-            _trackingModel.TrackEvent("capabilities", GetData());  
+            _trackingModel.TrackEvent(CapabilitiesTrackData.EventType, GetData());  
         }
     }
 }

@@ -60,8 +60,7 @@ namespace DalleMex.Server
             string[] commandLineArgs = Environment.GetCommandLineArgs();
             // Outside the editor the first command line argument is required; starting without one
             // throws.
-            string serverInputString = Application.isEditor ? TestInput.text : commandLineArgs[1];
-            return serverInputString;
+            return Application.isEditor ? TestInput.text : commandLineArgs[1];
         }
 
         private void HandleInputString(string serverInputString)

@@ -29,8 +29,8 @@ namespace DalleMex.Server
 
         private void FillGameModelsWithData(OfflineProgressServerInput serverInput)
         {
-            var fromDataFiller = new ServerGameModelsFiller(_gameContext);
-            fromDataFiller.FillWithData(serverInput);
+            var modelsFiller = new ServerGameModelsFiller(_gameContext);
+            modelsFiller.FillWithData(serverInput);
         }
 
         public IServerFightCalculator GetFightCalculator()

@@ -81,8 +81,7 @@ namespace DalleMex.Libraries.Backend
 
         public string GetUrl(Urls url)
         {
-            string str = url.ToString();
-            return GetUrl(str);
+            return GetUrl(url.ToString());
         }
 
         /// <summary>
