@@ -110,10 +110,10 @@ namespace DalleMex.Server
             
             double duration = StageEndDuration;
 
-            foreach (var stageData in results)
+            foreach (var fightData in results)
             {
                 duration += RunToStartPositionsDuration;
-                duration += stageData.Duration;
+                duration += fightData.Duration;
             }
 
             if (stageId == _maxPossibleStage)
